@@ -72,6 +72,7 @@ public class MainGame : MonoBehaviour
 	}
 
 	void Start() {
+		Application.RegisterLogCallback(HandleLog);
 		if(adMob.gameObject.activeInHierarchy) {
 			adMob.CreateBanner();
 			adMob.UpdateBanner(true);
