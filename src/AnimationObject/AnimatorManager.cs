@@ -57,11 +57,10 @@ namespace AnimationObject
 
                 anim.UpdateAnimation();
 
-                // Removing the completed item shifts later items down, so the item after it is not
-                // updated until the next frame.
                 if (anim.IsComplete)
                 {
                     UnRegisterAnimation(anim);
+                    i--;
                 }
             }
         }

@@ -37,6 +37,17 @@ public class AnimationTests : EngineTest
 	}
 
 	[Fact]
+	public void TheAnimationAfterOneThatCompletesIsStillUpdatedThatFrame()
+	{
+		Transform first = Target(), second = Target();
+		AnimMoveTo.PlayMoveTo(first, new Vector3(1, 0, 0), 1 / 60f);
+		AnimMoveTo.PlayMoveTo(second, new Vector3(6, 0, 0), 1f);
+		Frames(1);
+		Assert.Equal(new Vector3(1, 0, 0), first.position);
+		Assert.Equal(0.1f, second.position.x, 4);
+	}
+
+	[Fact]
 	public void MoveToPathPassesEachPointInTimeAndSpeedMode()
 	{
 		Transform t = Target();
