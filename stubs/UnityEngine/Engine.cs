@@ -15,7 +15,7 @@ namespace UnityEngine
 		private static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
 		private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-		public static int frameCount { get; private set; }
+		internal static int frameCount;
 
 		/// <summary>Set once Application.Quit has run; the host's loop ends.</summary>
 		public static bool Quitting { get; internal set; }
@@ -35,14 +35,14 @@ namespace UnityEngine
 					Call(b, "Start");
 				}
 			}
-			Broadcast("FixedUpdate");
-			Broadcast("Update");
+			Phase("FixedUpdate");
+			Phase("Update");
 			foreach(MonoBehaviour b in Live())
 				foreach(Coroutine c in b.routines.ToArray())
 					if(c.Due && Live(b))
 						c.Step();
-			Broadcast("LateUpdate");
-			Broadcast("OnGUI");
+			Phase("LateUpdate");
+			Phase("OnGUI");
 			foreach(KeyValuePair<Object, float> d in doomed.ToArray()) {
 				if(d.Value <= Time.time) {
 					doomed.Remove(d);
@@ -56,8 +56,15 @@ namespace UnityEngine
 		public static void Broadcast(string methodName, object value = null)
 		{
 			foreach(MonoBehaviour b in Live())
-				if(Live(b) && (b.started || methodName.StartsWith("OnApplication")))
+				if(Live(b))
 					Call(b, methodName, value);
+		}
+
+		private static void Phase(string methodName)
+		{
+			foreach(MonoBehaviour b in Live())
+				if(b.started && Live(b))
+					Call(b, methodName);
 		}
 
 		/// <summary>Destroys every object at once, as loading an empty scene does, and resets time.</summary>

@@ -25,7 +25,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return name; }
 
 		/// <summary>Takes effect at the end of the frame, or once the seconds have passed.</summary>
 		public static void Destroy(Object obj, float t = 0) { Engine.Destroy(obj, t); }
@@ -64,7 +63,6 @@ namespace UnityEngine
 		public GameObject() : this("New Game Object") { }
 
 		public Transform transform { get; private set; }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public void SetActive(bool value) { active = value; }
@@ -169,9 +167,6 @@ namespace UnityEngine
 				position = pos;
 			}
 		}
-
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		/// <summary>A child of that name, active or not.</summary>
 		public Transform Find(string name)

@@ -6,12 +6,10 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public static Camera current;
-		public bool orthographic = true;
 		public float orthographicSize = 5;
 
 		public Camera() { current = this; }
 
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		private float UnitsPerPixel { get { return 2 * orthographicSize / Screen.height; } }
 
 		/// <summary>The point's z is the distance in front of the camera.</summary>

@@ -52,12 +52,6 @@ namespace UnityEngine
 		}
 
 		public void SetTextureScale(string propertyName, Vector2 scale) { textureScales[propertyName] = scale; }
-
-		public Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 scale;
-			return textureScales.TryGetValue(propertyName, out scale) ? scale : Vector2.one;
-		}
 	}
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
