@@ -10,14 +10,13 @@ public class GameTests : EngineTest
 	private GameScene scene;
 
 	/// <summary>Saves a game of these cell levels (the rest empty), then starts.</summary>
-	private GameScene Start(params int[] cells)
+	private void Start(params int[] cells)
 	{
 		if(cells.Length > 0)
 			PlayerPrefs.SetString("game", string.Join(",", cells.Concat(Enumerable.Repeat(-1, 16 - cells.Length))));
 		InterstitialAd.ShownCount = 0;
 		scene = GameScene.Build();
 		scene.Run(1);
-		return scene;
 	}
 
 	private int Pieces() { return scene.floor.cells_status.Count(level => level >= 0); }
@@ -106,6 +105,7 @@ public class GameTests : EngineTest
 		Start(0, 0);
 		scene.Swipe(new Vector2(1, 0));
 		scene.Tap("soundOn");
+		scene.floor.rated = 1;
 		string board = scene.Board();
 		Input.PressKey(KeyCode.Escape);
 		scene.Run(GameScene.FrameTime);
@@ -117,6 +117,7 @@ public class GameTests : EngineTest
 		Assert.Equal("4", scene.main.scoreText.text);
 		Assert.False(scene.floor.SoundOn);
 		Assert.True(scene.floor.MusicOn);
+		Assert.Equal(1, scene.floor.rated);
 
 		scene.Tap("musicOn");
 		Engine.Broadcast("OnApplicationPause", true);
