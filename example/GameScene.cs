@@ -163,7 +163,8 @@ public class GameScene
 			Engine.Frame(FrameTime);
 	}
 
-	private void Mouse(Vector3 world, bool pressed)
+	/// <summary>One frame with the left button pressed or released over that world point.</summary>
+	public static void Mouse(Vector3 world, bool pressed)
 	{
 		Input.mousePosition = Camera.current.WorldToScreenPoint(world);
 		Input.SetMouseButton(pressed);

@@ -30,13 +30,6 @@ public class SceneJobTests : EngineTest
 		return go.AddComponent<Recorder>();
 	}
 
-	private static void Mouse(Vector3 world, bool pressed)
-	{
-		Input.mousePosition = Camera.current.WorldToScreenPoint(world);
-		Input.SetMouseButton(pressed);
-		Engine.Frame(1 / 60f);
-	}
-
 	[Fact]
 	public void TouchControllerSendsTapsDragsAndListenerEvents()
 	{
@@ -48,20 +41,20 @@ public class SceneJobTests : EngineTest
 		Frames(1);
 		TouchController.current.add2DListener(listener.gameObject, 0);
 
-		Mouse(a.transform.position, true);
-		Mouse(a.transform.position, false);
+		GameScene.Mouse(a.transform.position, true);
+		GameScene.Mouse(a.transform.position, false);
 		Assert.Equal(new[] { "Began", "Tap", "Ended", "Leave" }, a.got);
 		Assert.Equal(new[] { "Any", "Any" }, listener.got);
 
 		a.got.Clear();
-		Mouse(a.transform.position, true);
-		Mouse(b.transform.position, true);
-		Mouse(b.transform.position, false);
+		GameScene.Mouse(a.transform.position, true);
+		GameScene.Mouse(b.transform.position, true);
+		GameScene.Mouse(b.transform.position, false);
 		Assert.Equal(new[] { "Began", "DragOver:b", "Leave" }, a.got);
 		Assert.Equal(new[] { "DragIn:a", "Ended" }, b.got);
 
-		Mouse(solid.transform.position, true);
-		Mouse(solid.transform.position, false);
+		GameScene.Mouse(solid.transform.position, true);
+		GameScene.Mouse(solid.transform.position, false);
 		Assert.Equal(new[] { "Began", "Tap", "Ended", "Leave" }, solid.got);
 	}
 
