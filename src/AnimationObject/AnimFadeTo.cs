@@ -216,8 +216,8 @@ namespace AnimationObject
 			{
 				nowTime += Time.deltaTime;
 
-				// Lerp clamps the fraction to 1, so nowAlpha lands exactly on endValue once
-				// nowTime reaches actionValue and the equality check below can end the animation.
+				// Lerp clamps the fraction to 1, so nowAlpha stands at endValue, within a rounding,
+				// once nowTime reaches actionValue and the time check below ends the animation.
 				nowAlpha = Mathf.Lerp(startValue, endValue, nowTime / actionValue);
 
 				for (int i = 0; i < materials.Count; i++)
@@ -235,8 +235,8 @@ namespace AnimationObject
 					material.color = c;
 				}
 
-				// Completion relies on the exact equality that the clamped Lerp produces.
-				if (nowAlpha == endValue)
+				// Completion relies on the time being up, not on an exact equality of the alpha.
+				if (nowTime >= actionValue)
 				{
 					isComplete = true;
 				}

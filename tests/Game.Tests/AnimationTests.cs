@@ -74,17 +74,17 @@ public class AnimationTests : EngineTest
 		Transform t = Target();
 		Material eye = t.Find("child").renderer.material;
 		bool ended = false;
-		AnimFadeTo.PlayFadeTo(t, 0f, 0.5f, () => ended = true);
+		AnimFadeTo.PlayFadeTo(t, 1f, 0.2f, 0.5f, () => ended = true);
 		Frames(15);
-		Assert.InRange(eye.color.a, 0.4f, 0.6f);
+		Assert.InRange(eye.color.a, 0.5f, 0.7f);
 		Frames(16);
 		Assert.True(ended);
-		Assert.Equal(0f, eye.color.a);
-		Assert.Equal(0f, t.renderer.material.color.a);
+		Assert.Equal(0.2f, eye.color.a, 3);
+		Assert.Equal(0.2f, t.renderer.material.color.a, 3);
 
 		AnimFadeTo.PlayFadeTo(t, AnimatorMode.SpeedAnimate, 1f, 0.25f, () => ended = false);
 		Frames(3);
-		Assert.Equal(0.75f, eye.color.a, 3);
+		Assert.Equal(0.95f, eye.color.a, 3);
 		Frames(1);
 		Assert.False(ended);
 		Assert.Equal(1f, t.renderer.material.color.a);
