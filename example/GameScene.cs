@@ -199,7 +199,7 @@ public class GameScene
 	{
 		StringBuilder board = new StringBuilder();
 		for(int i = 0; i < floor.blops.Length; i++)
-			board.Append((floor.blops[i] == null ? "." : floor.blops[i].blopState.number + "").PadLeft(6)).Append(i % 4 == 3 ? "\n" : "");
+			board.Append((floor.blops[i] == null ? "." : (2 << floor.blops[i].blopId) + "").PadLeft(6)).Append(i % 4 == 3 ? "\n" : "");
 		return board.ToString();
 	}
 
