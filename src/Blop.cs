@@ -198,6 +198,15 @@ public class Blop : MonoBehaviour {
         blopRenderer.materials = new Material[] { new Material(body_mat), new Material(eye_mat), new Material(sub_eye_mat) };
     }
 
+    void OnDestroy()
+    {
+        // The material copies made in initSkin are not freed with the blop.
+        foreach (Material mat in blopRenderer.materials)
+        {
+            Destroy(mat);
+        }
+    }
+
     public void setBlopID(Floor.BlopState state, Vector3 scale, int blopId)
     {
         this.blopId = blopId;

@@ -42,10 +42,10 @@ public class GameGUI : MonoBehaviour {
 		// reference units.
 		Rect position = new Rect (192 - size.x / 2, 256 - size.y / 2, size.x, size.y);
 
-		// On landscape screens the uniform Y scale leaves horizontal space, so x is stretched by
-		// the width/height ratio to stay centered.
+		// On landscape screens the uniform Y scale leaves horizontal space, so x is shifted by half
+		// of it to stay centered.
 		if (sWidth >= sHeight) {
-			position.x *= guiRatio3 * 2;
+			position.x += 192 * (guiRatio3 - 1);
 		}
 
 		GUI.Box (position, string.Empty, tmp);
@@ -99,7 +99,10 @@ public class GameGUI : MonoBehaviour {
 
 		GUIsF = new Vector3 (guiRatioY, guiRatioY, 1.0f);
 
-		GuiNullTexture = new Texture2D (19, 19);
+		// The texture is made once and redrawn, since OnValidate calls this again in edit mode.
+		if (GuiNullTexture == null) {
+			GuiNullTexture = new Texture2D (19, 19);
+		}
 		for (int h = 0; h < GuiNullTexture.height; h++) {
 			for (int w = 0; w < GuiNullTexture.width; w++) {
 				// Only the one-pixel border is black; the interior is transparent.

@@ -38,7 +38,6 @@ public class MainGame : MonoBehaviour
 					timeIsLoaded = true;
 					return true;
 				}
-				timeIsLoaded = false;
 				return false;
 			}
 		}

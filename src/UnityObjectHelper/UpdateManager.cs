@@ -39,8 +39,9 @@ namespace UnityObjectHelper {
 		}
 
 		void Update () {
-			// Null entries are removed in place, with i-- so the next item is not skipped; items
-			// with StatusUpdate false stay registered.
+			// Null entries, and items that unregister themselves in their callback, leave the list
+			// in place, with i-- so the next item is not skipped; items with StatusUpdate false
+			// stay registered.
 			for(int i = 0; i < updates.Count; i++){
 				IUpdatable _update = updates[i];
 				if(_update == null){
@@ -48,6 +49,9 @@ namespace UnityObjectHelper {
 					i--;
 				}else if(_update.StatusUpdate){
 					_update.OnUpdate();
+					if(i >= updates.Count || updates[i] != _update){
+						i--;
+					}
 				}
 			}
 		}
@@ -59,6 +63,9 @@ namespace UnityObjectHelper {
 					i--;
 				}else if(_update.StatusUpdate){
 					_update.OnFixedUpdate();
+					if(i >= updates.Count || updates[i] != _update){
+						i--;
+					}
 				}
 			}
 		}
@@ -70,6 +77,9 @@ namespace UnityObjectHelper {
 					i--;
 				}else if(_update.StatusUpdate){
 					_update.OnLateUpdate();
+					if(i >= updates.Count || updates[i] != _update){
+						i--;
+					}
 				}
 			}
 		}
@@ -84,6 +94,9 @@ namespace UnityObjectHelper {
 					i--;
 				}else{
 					_update.OnResetScene();
+					if(i >= updates.Count || updates[i] != _update){
+						i--;
+					}
 				}
 			}
 			updates.Clear();

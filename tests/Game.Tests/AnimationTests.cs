@@ -1,5 +1,6 @@
 using AnimationObject;
 using UnityEngine;
+using UnityObjectHelper;
 using Xunit;
 
 public class AnimationTests : EngineTest
@@ -45,6 +46,30 @@ public class AnimationTests : EngineTest
 		Frames(1);
 		Assert.Equal(new Vector3(1, 0, 0), first.position);
 		Assert.Equal(0.1f, second.position.x, 4);
+	}
+
+	/// <summary>An item that unregisters itself when the scene is reset.</summary>
+	private class SelfRemover : IUpdatable
+	{
+		public void OnAwake() { }
+		public void OnStart() { }
+		public void OnUpdate() { }
+		public void OnFixedUpdate() { }
+		public void OnLateUpdate() { }
+		public void OnResetScene() { UpdateManager.Inst.UnRegisterUpdate(this); }
+		public bool StatusUpdate { get; set; }
+	}
+
+	[Fact]
+	public void AnimationsStillPlayAfterASceneResetThatAnItemLeavesDuring()
+	{
+		UpdateManager.Inst.RegisterUpdate(new SelfRemover());
+		AnimMoveTo.PlayMoveTo(Target(), new Vector3(1, 0, 0), 1 / 60f);
+		Engine.Clear();
+		Transform t = Target();
+		AnimMoveTo.PlayMoveTo(t, new Vector3(1, 0, 0), 1 / 60f);
+		Frames(1);
+		Assert.Equal(new Vector3(1, 0, 0), t.position);
 	}
 
 	[Fact]

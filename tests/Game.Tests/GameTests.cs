@@ -160,25 +160,28 @@ public class GameTests : EngineTest
 	[Fact]
 	public void TheRatingWindowOpensOnTheFirstAndEveryFifthShownNewGameUntilRated()
 	{
+		Action newGame = () => { scene.Tap("replay"); scene.Tap("replayOk"); scene.Tap("medium"); };
 		Start();
-		scene.Tap("replay");
-		scene.Tap("replayOk");
-		scene.Tap("easy");
+		newGame();
 		Assert.True(Open(scene.floor.rateWin));
 		scene.Tap("ratingWin");
 		Assert.False(Open(scene.floor.rateWin));
 		Assert.Equal(0, scene.floor.rated);
 
-		int games = 0;
-		while(!Open(scene.floor.rateWin)) {
-			games++;
-			scene.Tap("replay");
-			scene.Tap("replayOk");
-			scene.Tap("medium");
-		}
-		// Four interstitials, each read of timeForInterstitial within five minutes turning the next one down.
-		Assert.Equal(8, games);
-		Assert.Equal(4, InterstitialAd.ShownCount);
+		// Within five minutes only the first new game shows an interstitial, and the rest count for nothing.
+		for(int games = 0; games < 4; games++)
+			newGame();
+		Assert.Equal(1, InterstitialAd.ShownCount);
+		Assert.False(Open(scene.floor.rateWin));
+
+		Engine.Clear();
+		PlayerPrefs.SetInt("ratedCount", 4);
+		Start();
+		newGame();
+		Assert.Equal(1, InterstitialAd.ShownCount);
+		Assert.False(Open(scene.floor.rateWin));
+		newGame();
+		Assert.True(Open(scene.floor.rateWin));
 		Assert.Contains("OpenURL: market://", Printed(() => scene.Tap("star4")));
 		Assert.Equal(1, scene.floor.rated);
 		Assert.False(Open(scene.floor.rateWin));

@@ -76,7 +76,7 @@ public class SceneJobTests : EngineTest
 
 	[Theory]
 	[InlineData(768, 1024, "GUI.Box \"\" (192, 256, 384, 512)", "GUI.Button \"65536\" (230.4, 569.6, 307.2, 80)")]
-	[InlineData(1024, 512, "GUI.Box \"\" (512, 128, 192, 256)", "GUI.Button \"65536\" (531.2, 284.8, 153.6, 40)")]
+	[InlineData(1024, 512, "GUI.Box \"\" (416, 128, 192, 256)", "GUI.Button \"65536\" (435.2, 284.8, 153.6, 40)")]
 	public void GameGuiDrawsItsPanelScaledToTheScreen(int width, int height, string box, string lastButton)
 	{
 		Screen.SetResolution(width, height, true);

@@ -131,6 +131,7 @@ namespace Syletix.Controllers{
 				dispatchToListener(listeners2d, _clone_fingerId, _touch_data);
 			}
 			if(anable3D){
+				_touch_data.is_2d = false;
 				dispatchToListener(listeners3d, _clone_fingerId, _touch_data);
 			}
 		}
