@@ -31,7 +31,12 @@ namespace UnityObjectHelper {
 			if(update == null){
 				return;
 			}
-			updates.Remove(update);
+			// The entry is nulled, not removed, so a loop that is running over the list does not
+			// skip the next item; the loops drop null entries.
+			int index = updates.IndexOf(update);
+			if(index >= 0){
+				updates[index] = null;
+			}
 		}
 
 		void Start () {
@@ -39,9 +44,8 @@ namespace UnityObjectHelper {
 		}
 
 		void Update () {
-			// Null entries, and items that unregister themselves in their callback, leave the list
-			// in place, with i-- so the next item is not skipped; items with StatusUpdate false
-			// stay registered.
+			// Null entries are removed in place, with i-- so the next item is not skipped; items
+			// with StatusUpdate false stay registered.
 			for(int i = 0; i < updates.Count; i++){
 				IUpdatable _update = updates[i];
 				if(_update == null){
@@ -49,9 +53,6 @@ namespace UnityObjectHelper {
 					i--;
 				}else if(_update.StatusUpdate){
 					_update.OnUpdate();
-					if(i >= updates.Count || updates[i] != _update){
-						i--;
-					}
 				}
 			}
 		}
@@ -63,9 +64,6 @@ namespace UnityObjectHelper {
 					i--;
 				}else if(_update.StatusUpdate){
 					_update.OnFixedUpdate();
-					if(i >= updates.Count || updates[i] != _update){
-						i--;
-					}
 				}
 			}
 		}
@@ -77,9 +75,6 @@ namespace UnityObjectHelper {
 					i--;
 				}else if(_update.StatusUpdate){
 					_update.OnLateUpdate();
-					if(i >= updates.Count || updates[i] != _update){
-						i--;
-					}
 				}
 			}
 		}
@@ -94,9 +89,6 @@ namespace UnityObjectHelper {
 					i--;
 				}else{
 					_update.OnResetScene();
-					if(i >= updates.Count || updates[i] != _update){
-						i--;
-					}
 				}
 			}
 			updates.Clear();
