@@ -36,11 +36,11 @@ public class Blop : MonoBehaviour {
         StartSpawnAnim();
 
         var blopInitClips = Floor.instance.blopInitSounds;
-        var ban_rnd = UnityEngine.Random.value;
+        var random = UnityEngine.Random.value;
         // Picks a random clip; RoundToInt makes the first and last clips half as likely as the
         // others. The array must not be empty.
-        var need_snd = blopInitClips[Mathf.RoundToInt(ban_rnd * (blopInitClips.Length-1))];
-        if(Floor.instance.SoundOn) SoundPlayer.playSound(need_snd, false, 0.3f, 1f);
+        var clip = blopInitClips[Mathf.RoundToInt(random * (blopInitClips.Length-1))];
+        if(Floor.instance.SoundOn) SoundPlayer.playSound(clip, false, 0.3f, 1f);
     }
 
     public void StartSpawnAnim()

@@ -11,7 +11,7 @@ public class SoundPlayer
     {
         var _gameobject = new GameObject(_clip.name);
         GameObject.DontDestroyOnLoad(_gameobject);
-        var _source = _gameobject.AddComponent<AudioSource>() as AudioSource;
+        var _source = _gameobject.AddComponent<AudioSource>();
         _source.clip = _clip;
 
         _source.volume = volume;
