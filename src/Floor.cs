@@ -249,17 +249,17 @@ public class Floor : MonoBehaviour
         mainGame = main;
 
         // load
-        string scells = (PlayerPrefs.GetString("game"));
+        string scells = PlayerPrefs.GetString("game");
         // Sound and music are stored inverted (0 means on), so a first launch, where GetInt
         // returns 0 for missing keys, starts with both on.
         soundOn = PlayerPrefs.GetInt("sound") > 0 ? false : true;
         musicOn = PlayerPrefs.GetInt("music") > 0 ? false : true;
         
-        gameScores = (PlayerPrefs.GetInt("score"));
-        gameRecord = (PlayerPrefs.GetInt("record"));
-        winID = (PlayerPrefs.GetInt("winID"));
-        rated = (PlayerPrefs.GetInt("rated"));
-        ratedCount = (PlayerPrefs.GetInt("ratedCount"));
+        gameScores = PlayerPrefs.GetInt("score");
+        gameRecord = PlayerPrefs.GetInt("record");
+        winID = PlayerPrefs.GetInt("winID");
+        rated = PlayerPrefs.GetInt("rated");
+        ratedCount = PlayerPrefs.GetInt("ratedCount");
         // A missing key reads as 0 and is raised to 10 here. The label shows 2^(winID+1), so a
         // winID of 10 reads 2048.
         if (winID < 10)
@@ -268,7 +268,7 @@ public class Floor : MonoBehaviour
         mainGame.recordText.text = gameRecord + string.Empty;
         mainGame.soundOff.SetActive(!soundOn);
         mainGame.musicOff.SetActive(!musicOn);
-        int maxRand = -1;
+        int maxLevel = -1;
         if(scells.Length > 0)
         {
             cells_status = new int[cells.Count];
@@ -286,9 +286,9 @@ public class Floor : MonoBehaviour
                 {
                     SpawnBlop(i, num);
                 }
-                if(maxRand < num)
+                if(maxLevel < num)
                 {
-                    maxRand = num;
+                    maxLevel = num;
                 }
             }
         }
@@ -324,7 +324,7 @@ public class Floor : MonoBehaviour
         // A won or lost board is saved this way, because both outcomes clear cells_status to -1.
         // Otherwise nextTurn(true) skips the spawn but reruns checkDoubles to restore the score
         // text, the indicator, the bar and the win and loss state.
-        if(maxRand >= 0)
+        if(maxLevel >= 0)
         {
             nextTurn(true);
         }
@@ -549,7 +549,7 @@ public class Floor : MonoBehaviour
     {
         int newDoubles = 0;
         int emptyCells = 0;
-        int maxRand = 0;
+        int maxLevel = 0;
         for (int j = 0; j < game_height; j++)
         {
             for (int i = 0; i < game_width; i++)
@@ -560,8 +560,8 @@ public class Floor : MonoBehaviour
                     Blop blop = blops[index];
                     blop.checkSt = 0;
                     blop.doubles.Clear();
-                    if (maxRand < cells_status[index])
-                        maxRand = cells_status[index];
+                    if (maxLevel < cells_status[index])
+                        maxLevel = cells_status[index];
                     if (i > 0)
                     {
                         int leftIndex = j * game_width + (i - 1);
@@ -645,12 +645,12 @@ public class Floor : MonoBehaviour
         else
             gameScores += turnScores;
         mainGame.scoreText.text = gameScores + string.Empty;
-        setBlopID(blopIndicator, maxRand);
-        // With maxRand 5 and winID 10 the cutoff is 0.5; reaching winID brings it to 0.
-        mainGame.barRenderer.material.SetFloat("_Cutoff", 1.0f - (float) maxRand/(float) winID);
+        setBlopID(blopIndicator, maxLevel);
+        // With maxLevel 5 and winID 10 the cutoff is 0.5; reaching winID brings it to 0.
+        mainGame.barRenderer.material.SetFloat("_Cutoff", 1.0f - (float) maxLevel/winID);
 
         // The record and the end text are set here, before the exit animation shows EndWin.
-        if (maxRand >= winID)
+        if (maxLevel >= winID)
         {
             gameIsWin = true;
             TextMesh text = EndWin.transform.Find("winText").GetComponent<TextMesh>();
@@ -759,8 +759,7 @@ public class Floor : MonoBehaviour
                                 blop.checkSt++;
                                 blop.moveCell = null;
                                 blop.moveBlop = left_blop;
-                                int n = val_l+1;
-                                instance.cells_status[leftIndex] = n;
+                                instance.cells_status[leftIndex] = val_l+1;
                                 blops[index] = null;
                                 cells_status[index] = -1;
                                 blop.StartMove();
@@ -807,8 +806,7 @@ public class Floor : MonoBehaviour
                                 blop.checkSt++;
                                 blop.moveCell = null;
                                 blop.moveBlop = right_blop;
-                                int n = val_r+1;
-                                instance.cells_status[rightIndex] = n;
+                                instance.cells_status[rightIndex] = val_r+1;
                                 blops[index] = null;
                                 cells_status[index] = -1;
                                 blop.StartMove();
@@ -858,8 +856,7 @@ public class Floor : MonoBehaviour
                                 blop.checkSt++;
                                 blop.moveCell = null;
                                 blop.moveBlop = down_blop;
-                                int n = val_d+1;
-                                instance.cells_status[downIndex] = n;
+                                instance.cells_status[downIndex] = val_d+1;
                                 blops[index] = null;
                                 cells_status[index] = -1;
                                 blop.StartMove();
@@ -906,8 +903,7 @@ public class Floor : MonoBehaviour
                                 blop.checkSt++;
                                 blop.moveCell = null;
                                 blop.moveBlop = up_blop;
-                                int n = val_u+1;
-                                instance.cells_status[upIndex] = n;
+                                instance.cells_status[upIndex] = val_u+1;
                                 blops[index] = null;
                                 cells_status[index] = -1;
                                 blop.StartMove();
