@@ -6,12 +6,12 @@ namespace UnityObjectHelper {
 		public Vector3[] ControlPoints;
 		public Vector3[] Positions = new Vector3[0];
 		
-		private int[] nV; // Node vector
+		private int[] nodeVector;
 		/// <summary>
 		/// Degree 2. For 4 control points the node vector is [0,0,0,1,2,2,2], with the array's last
 		/// two slots unused.
 		/// </summary>
-		private int n = 2;
+		private int degree = 2;
 		
 		private Vector3 DeBoor(int r, int i, float u)
 		{
@@ -19,23 +19,23 @@ namespace UnityObjectHelper {
 				return ControlPoints[i];
 			}
 			
-			float t = (u - nV[i + r]) / (nV[i + n + 1] - nV[i + r]);
+			float t = (u - nodeVector[i + r]) / (nodeVector[i + degree + 1] - nodeVector[i + r]);
 			
 			return (1f - t) * DeBoor(r - 1, i, u) + t * DeBoor(r - 1, i + 1, u);
 		}
 		private void CreateNodeVector()
 		{
 			int val = 0;
-			for(int num = 0; num < n + ControlPoints.Length + 1; num++){
-				if(num > n){
+			for(int num = 0; num < degree + ControlPoints.Length + 1; num++){
+				if(num > degree){
 					if(num <= ControlPoints.Length){
-						nV[num] = ++val;
+						nodeVector[num] = ++val;
 						
 					}else{
-						nV[num] = val;
+						nodeVector[num] = val;
 					}
 				}else{
-					nV[num] = val;
+					nodeVector[num] = val;
 				}
 			}
 		}
@@ -47,17 +47,17 @@ namespace UnityObjectHelper {
 			}
 			List<Vector3> tempList = new List<Vector3>();
 
-			nV = new int[ControlPoints.Length + 5];
+			nodeVector = new int[ControlPoints.Length + 5];
 			CreateNodeVector();
 			
 			Vector3 _pos = Vector3.zero;
 			tempList.Add(ControlPoints[0]);
 			// Samples the parameter in 0.1 steps up to the last knot, which is 2 for 4 points;
 			// both end points are added outside the loop.
-			for(float i = 0f; i < (nV[n+ControlPoints.Length]); i += 0.1f){
+			for(float i = 0f; i < (nodeVector[degree+ControlPoints.Length]); i += 0.1f){
 				for(int j = 0; j < ControlPoints.Length; j++){
 					if(i >= j){
-						_pos = DeBoor(n, j, i);
+						_pos = DeBoor(degree, j, i);
 					}
 				}
 				
