@@ -15,27 +15,27 @@ public class GameGUI : MonoBehaviour {
 
 	private float guiRatioX;
 	private float guiRatioY;
-	private float guiRatio3;
+	private float guiAspectRatio;
 
 	private float sWidth;
 	private float sHeight;
 
-	private Vector3 GUIsF;
+	private Vector3 guiScale;
 
 	private Texture2D GuiNullTexture;
 	private Texture2D GuiColorTexture;
 
 	private void OnGUI(){
-		Color oldC = GUI.backgroundColor;
+		Color oldColor = GUI.backgroundColor;
 
-		Matrix4x4 oldm = GUI.matrix;
+		Matrix4x4 oldMatrix = GUI.matrix;
 		// GUI.matrix scales every rect by guiRatioY on both axes, so all layout below is in
 		// 384x512 reference units and keeps its aspect ratio.
-		GUI.matrix = Matrix4x4.TRS (Vector3.zero, Quaternion.identity, GUIsF);
+		GUI.matrix = Matrix4x4.TRS (Vector3.zero, Quaternion.identity, guiScale);
 
 		GUI.backgroundColor = GuiColor1;
 
-		GUIStyle tmp = new GUIStyle(GUI.skin.button);
+		GUIStyle style = new GUIStyle(GUI.skin.button);
 
 		Vector2 size = GuiSize;
 		// 192 and 256 are half of DefResolutionX and DefResolutionY, centering the panel in
@@ -45,10 +45,10 @@ public class GameGUI : MonoBehaviour {
 		// On landscape screens the uniform Y scale leaves horizontal space, so x is shifted by half
 		// of it to stay centered.
 		if (sWidth >= sHeight) {
-			position.x += 192 * (guiRatio3 - 1);
+			position.x += 192 * (guiAspectRatio - 1);
 		}
 
-		GUI.Box (position, string.Empty, tmp);
+		GUI.Box (position, string.Empty, style);
 
 		// Buttons take 80% of the panel width with a 10% margin each side and 10% of panel height
 		// between rows.
@@ -60,19 +60,19 @@ public class GameGUI : MonoBehaviour {
 		GUI.backgroundColor = GuiColor2;
 
 
-		tmp = new GUIStyle (GUI.skin.button);
-		tmp.fontSize = FontSize;
-		tmp.fontStyle = FontStyle.Bold;
+		style = new GUIStyle (GUI.skin.button);
+		style.fontSize = FontSize;
+		style.fontStyle = FontStyle.Bold;
 
-		GUI.Button (position, "2048",tmp);
+		GUI.Button (position, "2048",style);
 		position.y += position.height + size.y * 0.1f;
-		GUI.Button (position, "16384",tmp);
+		GUI.Button (position, "16384",style);
 		position.y += position.height + size.y * 0.1f;
-		GUI.Button (position, "65536",tmp);
+		GUI.Button (position, "65536",style);
 
 		// Matrix and color are restored so other OnGUI code is unaffected.
-		GUI.matrix = oldm;
-		GUI.backgroundColor = oldC;
+		GUI.matrix = oldMatrix;
+		GUI.backgroundColor = oldColor;
 	}
 
 	private void Awake(){
@@ -95,9 +95,9 @@ public class GameGUI : MonoBehaviour {
 		guiRatioX = sWidth / DefResolutionX;
 		guiRatioY = sHeight / DefResolutionY;
 
-		guiRatio3 = guiRatioX / guiRatioY;
+		guiAspectRatio = guiRatioX / guiRatioY;
 
-		GUIsF = new Vector3 (guiRatioY, guiRatioY, 1.0f);
+		guiScale = new Vector3 (guiRatioY, guiRatioY, 1.0f);
 
 		// The texture is made once and redrawn, since OnValidate calls this again in edit mode.
 		if (GuiNullTexture == null) {
