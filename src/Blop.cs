@@ -21,7 +21,7 @@ public class Blop : MonoBehaviour {
     [HideInInspector]
     public List<int> doubles = new List<int>();
     float moveSpeed = 10;
-    float alpha1 = 1;
+    float bodyAlpha = 1;
     bool escape = false;
     [HideInInspector]
     public int blopId;
@@ -192,7 +192,7 @@ public class Blop : MonoBehaviour {
 
     public void initSkin(Material body_mat, Material eye_mat, Material sub_eye_mat)
     {
-        alpha1 = body_mat.color.a;
+        bodyAlpha = body_mat.color.a;
         // Copies of the materials are made so that changing this blop's colour does not affect
         // other blops sharing them.
         blopRenderer.materials = new Material[] { new Material(body_mat), new Material(eye_mat), new Material(sub_eye_mat) };
@@ -211,7 +211,7 @@ public class Blop : MonoBehaviour {
     {
         this.blopId = blopId;
         // Keeps the body's original alpha and takes only the colour from the state.
-        state.color.a = alpha1;
+        state.color.a = bodyAlpha;
         blopRenderer.materials[0].color = state.color;
         transform.localScale = blopScale = scale;
         var needPos = blopInternalPos;

@@ -79,8 +79,8 @@ public class MainGame : MonoBehaviour
 
 		Transform bg = GameObject.Find("BgGround").transform;
 		// Tiling follows world scale: a scale of 20 by 10 gives tiling 3.25 by 1.625.
-		Vector2 a_offset = new Vector2(bg.lossyScale.x, bg.lossyScale.y) * 0.1625f;
-		bg.renderer.material.SetTextureScale("_MainTex",a_offset);
+		Vector2 tiling = new Vector2(bg.lossyScale.x, bg.lossyScale.y) * 0.1625f;
+		bg.renderer.material.SetTextureScale("_MainTex",tiling);
 		floor.LoadGame(this);
 		musicSound= this.GetComponent<AudioSource>();
 		if(Floor.instance.MusicOn)
