@@ -60,7 +60,6 @@ namespace AnimationObject
                 if (anim.IsComplete)
                 {
                     UnRegisterAnimation(anim);
-                    i--;
                 }
             }
         }
@@ -122,9 +121,12 @@ namespace AnimationObject
                 animation.EndAnimationExt(animation);
             }
 
-            if (animations.Contains(animation))
+            // The entry is nulled, not removed, so the update loop does not skip the next item;
+            // the loop drops null entries.
+            int index = animations.IndexOf(animation);
+            if (index >= 0)
             {
-                animations.Remove(animation);
+                animations[index] = null;
             }
         }
 
