@@ -200,7 +200,8 @@ public class Blop : MonoBehaviour {
 
     void OnDestroy()
     {
-        // The material copies made in initSkin are not freed with the blop.
+        // The material copies made in initSkin are not freed with the blop on their own, so they
+        // are destroyed here.
         foreach (Material mat in blopRenderer.materials)
         {
             Destroy(mat);
